@@ -5,9 +5,18 @@ namespace WeldaNia.Mobile.Views;
 
 public partial class MovimientosListPage : ContentPage
 {
-    public MovimientosListPage()
+    private readonly MovimientosListViewModel _viewModel;
+
+    public MovimientosListPage(MovimientosListViewModel viewModel)
     {
         InitializeComponent();
+        BindingContext = _viewModel = viewModel;
+    }
+
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+        await _viewModel.CargarMovimientosAsync();
     }
 
     /// <summary>
@@ -430,6 +439,103 @@ public partial class MovimientosListPage : ContentPage
         button.SetBinding(Button.CommandProperty, comando);
         button.SetBinding(VisualElement.BackgroundColorProperty, new Binding("FiltroTipo", converter: filtroColor, converterParameter: tipo));
         return button;
+    }
+
+    /// <summary>
+    /// Item template of the list, as in MovimientosListPage.xaml: swipe items Editar / Eliminar bound
+    /// to the page's view model, then the card with type badge, description, category, date and amount.
+    /// </summary>
+    private static object CrearPlantillaMovimiento()
+    {
+        var viewModelSource = new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext,
+            typeof(MovimientosListViewModel));
+
+        var editarItem = new SwipeItem { Text = "Editar", BackgroundColor = Color.FromArgb("#1565C0") };
+        editarItem.SetBinding(MenuItem.CommandProperty, new Binding("EditarMovimientoCommand", source: viewModelSource));
+        editarItem.SetBinding(MenuItem.CommandParameterProperty, ".");
+
+        var eliminarItem = new SwipeItem { Text = "Eliminar", BackgroundColor = Color.FromArgb("#C62828") };
+        eliminarItem.SetBinding(MenuItem.CommandProperty, new Binding("EliminarMovimientoCommand", source: viewModelSource));
+        eliminarItem.SetBinding(MenuItem.CommandParameterProperty, ".");
+
+        var grid = new Grid
+        {
+            ColumnDefinitions =
+            {
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto)
+            },
+            ColumnSpacing = 12
+        };
+
+        // Indicador de tipo
+        var tipoFrame = new Frame
+        {
+            CornerRadius = 22,
+            HeightRequest = 44,
+            WidthRequest = 44,
+            Padding = new Thickness(0),
+            HasShadow = false
+        };
+        tipoFrame.SetBinding(VisualElement.BackgroundColorProperty, "TipoColor");
+        var tipoLabel = new Label
+        {
+            FontSize = 20,
+            TextColor = Colors.White,
+            HorizontalOptions = LayoutOptions.Center,
+            VerticalOptions = LayoutOptions.Center
+        };
+        tipoLabel.SetBinding(Label.TextProperty, "TipoIcon");
+        tipoFrame.Content = tipoLabel;
+        Grid.SetColumn(tipoFrame, 0);
+        grid.Children.Add(tipoFrame);
+
+        // Info del movimiento
+        var infoStack = new VerticalStackLayout { VerticalOptions = LayoutOptions.Center, Spacing = 2 };
+        Grid.SetColumn(infoStack, 1);
+        var descripcionLabel = new Label
+        {
+            FontAttributes = FontAttributes.Bold,
+            FontSize = 14,
+            TextColor = Color.FromArgb("#212121"),
+            LineBreakMode = LineBreakMode.TailTruncation
+        };
+        descripcionLabel.SetBinding(Label.TextProperty, "Descripcion");
+        infoStack.Children.Add(descripcionLabel);
+        var categoriaLabel = new Label { FontSize = 12, TextColor = Color.FromArgb("#666666") };
+        categoriaLabel.SetBinding(Label.TextProperty, "CategoriaNombre");
+        infoStack.Children.Add(categoriaLabel);
+        var fechaLabel = new Label { FontSize = 11, TextColor = Color.FromArgb("#999999") };
+        fechaLabel.SetBinding(Label.TextProperty, "FechaFormatted");
+        infoStack.Children.Add(fechaLabel);
+        grid.Children.Add(infoStack);
+
+        // Monto
+        var montoLabel = new Label
+        {
+            FontAttributes = FontAttributes.Bold,
+            FontSize = 15,
+            VerticalOptions = LayoutOptions.Center
+        };
+        Grid.SetColumn(montoLabel, 2);
+        montoLabel.SetBinding(Label.TextProperty, "MontoFormatted");
+        montoLabel.SetBinding(Label.TextColorProperty, "TipoColor");
+        grid.Children.Add(montoLabel);
+
+        return new SwipeView
+        {
+            RightItems = new SwipeItems { editarItem, eliminarItem },
+            Content = new Frame
+            {
+                Margin = new Thickness(12, 4),
+                Padding = new Thickness(12),
+                CornerRadius = 12,
+                BackgroundColor = Colors.White,
+                HasShadow = true,
+                Content = grid
+            }
+        };
     }
 
     /// <summary>

@@ -1,14 +1,17 @@
 using WeldaNia.Mobile.Models;
+using WeldaNia.Mobile.Services;
 
 namespace WeldaNia.Mobile.Views;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class ReportesPage : ContentPage
 {
+    private readonly ReportesService _service;
+
     public ReportesPage()
     {
         InitializeComponent();
-        _service = new ReporteApiService();
+        _service = new ReportesService();
 
 #if ANDROID
         if (Microsoft.Maui.ApplicationModel.Platform.CurrentActivity is Android.App.Activity activity)

@@ -22,6 +22,13 @@ public partial class ReportesPage : ContentPage
         BindingContext = viewModel;
     }
 
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+        if (BindingContext is ReportesViewModel viewModel)
+            await viewModel.CargarReporteAsync();
+    }
+
     /// <summary>
     /// Construye la interfaz de la pagina y sus enlaces al ViewModel
     /// </summary>
@@ -92,7 +99,7 @@ public partial class ReportesPage : ContentPage
         var balanceRow = CrearFila("Balance", nameof(ReportesViewModel.BalanceFormatted), nameof(ReportesViewModel.BalanceColor));
 
         // Resumen por categoria
-        var categoriasView = new CollectionView();
+        var categoriasView = new CollectionView { ItemTemplate = CrearPlantillaCategoria() };
         categoriasView.SetBinding(IsVisibleProperty, nameof(ReportesViewModel.HasCategorias));
         categoriasView.SetBinding(ItemsView.ItemsSourceProperty, nameof(ReportesViewModel.ResumenPorCategoria));
 

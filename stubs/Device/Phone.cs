@@ -211,7 +211,7 @@ public class Phone
         _output.WriteLine(new string('-', 60));
         if (Shell.CurrentItem is TabBar tabs)
             _output.WriteLine(string.Join(" | ", tabs.Items.Select(t => t == tabs.CurrentItem ? $"<{t.Title}>" : t.Title)));
-        _output.WriteLine($"== {Shown?.Title} ==");
+        _output.WriteLine($"== {(string.IsNullOrEmpty(Shown?.Title) ? Shell.CurrentItem.CurrentItem.Title : Shown.Title)} ==");
         foreach (var item in Shown?.ToolbarItems ?? new List<ToolbarItem>())
             Tappable(item, item.Text);
         Walk((Shown as ContentPage)?.Content);
@@ -285,8 +285,8 @@ public class Phone
             ? selector.SelectTemplate(item, list)
             : list.ItemTemplate;
         view = template?.CreateContent() as View ?? new Label { Text = item.ToString() };
-        view.Parent = list;
         view.BindingContext = item;
+        view.Parent = list;
         _realised.Add(item, view);
         return view;
     }

@@ -117,7 +117,7 @@ public partial class MovimientosListPage : ContentPage
             Padding = new Thickness(8, 0)
         };
         Grid.SetColumn(filtroMesButton, 3);
-        filtroMesButton.SetBinding(Button.TextProperty, new Binding("FiltrarPorMes", converter: inverseBool, stringFormat: "{0}"));
+        filtroMesButton.Text = "Todos los meses";
         filtroMesButton.SetBinding(Button.CommandProperty, "AlternarFiltroMesCommand");
         filtroMesButton.SetBinding(VisualElement.BackgroundColorProperty, new Binding("FiltrarPorMes", converter: filtroColor, converterParameter: "False"));
         navegacionGrid.Children.Add(filtroMesButton);

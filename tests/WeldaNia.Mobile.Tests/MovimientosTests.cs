@@ -51,6 +51,8 @@ public class MovimientosTests : AppTest
 
         await Tap(lista.AlternarFiltroMesCommand);
         Assert.Equal(3, lista.Movimientos.Count);
+        Phone.Draw();
+        Assert.Contains("] Todos los meses", Screen.ToString());
     }
 
     [Fact]
